@@ -16,7 +16,10 @@ class Program
         using (var valvarex = new KNmValvarex())
         {
             valvarex.Set_Appserver(server, path);
-            Console.WriteLine("ProgramLogin: " + valvarex.ProgramLogin(new object[] { user }, out data, out error) + " " + error);
+            var login = valvarex.ProgramLogin(new object[] { user }, out data, out error);
+            Console.WriteLine("ProgramLogin: " + login + " " + error);
+            if (login != 0)
+                return;
             valvarex.AsignaEmpresa(new object[] { "01" });
             var table = "EJEMPLO" + DateTime.Now.Ticks;
             foreach (var sql in new[] { "CREATE TABLE " + table + " (CODIGO INTEGER, NOMBRE TEXT)",
