@@ -11,9 +11,9 @@ namespace KNmValvarexBD
         /// <summary>
         /// Funcion para poner valores en Set_Appserver
         /// </summary>
-        /// <param name="valueA">Servidor</param>
-        /// <param name="valueB">Ruta del Servidor</param>
-        void Set_Appserver(string valueA, string valueB);
+        /// <param name="server">Servidor</param>
+        /// <param name="path">Ruta del Servidor</param>
+        void Set_Appserver(string server, string path);
         /// <summary>
         /// Funcion para cargar Login de programa que tiene su respectivo WCF.
         /// </summary>

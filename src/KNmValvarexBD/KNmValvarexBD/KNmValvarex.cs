@@ -19,8 +19,8 @@ namespace KNmValvarexBD
         object g_data_out;
 
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_path;
 
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -30,7 +30,7 @@ namespace KNmValvarexBD
         }
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_path);
 
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -277,11 +277,11 @@ namespace KNmValvarexBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string path)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IKactusService>(valueA, valueB).Channel;
+            g_server = server;
+            g_path = path;
+            com = new ServiceWrapper<IKactusService>(server, path).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
         {
