@@ -40,11 +40,9 @@ namespace KNmValvarexBD
 
         public object AS_ApplyUpdates(string ProviderName, System.Object Delta, int MaxErrors, out int ErrorCount, ref System.Object OwnerData)
         {
-            object obj;
             try
             {
-
-                obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (obj == null)
                 {
                     return System.DBNull.Value;
@@ -58,22 +56,22 @@ namespace KNmValvarexBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object obj2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj2 == null)
+                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj == null)
                 {
                     return System.DBNull.Value;
                 }
-                return obj2;
+                return obj;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object obj3 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj3 == null)
+                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj == null)
                 {
                     return System.DBNull.Value;
                 }
-                return obj3;
+                return obj;
             }
             catch (Exception e)
             {
@@ -96,7 +94,7 @@ namespace KNmValvarexBD
 
             object[] objectParams;
 
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 objectParams = (object[])Params;
             }
@@ -106,11 +104,9 @@ namespace KNmValvarexBD
                 objectParams[0] = Params;
             }
 
-            object obj;
-
             try
             {
-                obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objectParams, ref OwnerData);
+                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objectParams, ref OwnerData);
                 Params = "";
                 return obj;
             }
@@ -121,16 +117,16 @@ namespace KNmValvarexBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object obj2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objectParams, ref OwnerData);
+                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objectParams, ref OwnerData);
                 Params = "";
-                return obj2;
+                return obj;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object obj3 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objectParams, ref OwnerData);
+                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objectParams, ref OwnerData);
                 Params = "";
-                return obj3;
+                return obj;
             }
             catch (Exception e)
             {
@@ -307,9 +303,8 @@ namespace KNmValvarexBD
             try
             {
                 g_data_in = p_data_in;
-                object[] objectParams = (object[])p_data_in;
                 object[] pDataOUT;
-                int intReturn = com.ProgramLogin(objectParams, out pDataOUT, out p_txtError);
+                int intReturn = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
 
                 p_data_out = pDataOUT;
 
@@ -432,11 +427,9 @@ namespace KNmValvarexBD
         {
             try
             {
-                object[] objectParams = (object[])pArrPrograma;
-
                 object[] oData;
 
-                com.BuscarPathProgramaArreglo(objectParams, pStParams, pStTipUsua, pStCodUsua, out oData);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out oData);
 
                 pDataOUT = oData;
             }
@@ -463,12 +456,7 @@ namespace KNmValvarexBD
         {
             try
             {
-                object[] objectParams = (object[])pDataIN;
-
-
-                int intReturn = com.GenerarRMT(objectParams);
-
-                return intReturn;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -493,10 +481,7 @@ namespace KNmValvarexBD
         {
             try
             {
-                object[] objectParams = (object[])pDataIN;
-
-
-                com.AsignaEmpresa(objectParams);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -520,13 +505,9 @@ namespace KNmValvarexBD
         {
             try
             {
-
-                object[] objectParams = (object[])pDataIN;
-
                 object[] oData;
 
-
-                int intReturn = com.EjecutarSQL(objectParams, out oData, out pStError);
+                int intReturn = com.EjecutarSQL((object[])pDataIN, out oData, out pStError);
 
                 pDataOUT = oData;
 
@@ -540,13 +521,9 @@ namespace KNmValvarexBD
             {
                 InicializaServer();
 
-
-                object[] objectParams = (object[])pDataIN;
-
                 object[] oData;
 
-
-                int intReturn = com.EjecutarSQL(objectParams, out oData, out pStError);
+                int intReturn = com.EjecutarSQL((object[])pDataIN, out oData, out pStError);
 
                 pDataOUT = oData;
 
@@ -556,13 +533,9 @@ namespace KNmValvarexBD
             {
                 InicializaServer();
 
-
-                object[] objectParams = (object[])pDataIN;
-
                 object[] oData;
 
-
-                int intReturn = com.EjecutarSQL(objectParams, out oData, out pStError);
+                int intReturn = com.EjecutarSQL((object[])pDataIN, out oData, out pStError);
 
                 pDataOUT = oData;
 
